@@ -46,8 +46,11 @@ public class PluginTests
 
     private class RefusingFront() : InMemoryFront(null, null, null)
     {
-        public override void PayOrder(ICredentials credentials, IOrder order) =>
-            base.PayOrder(credentials, order.Number > 1 ? order : throw new InvalidOperationException("refused"));
+        public override void PayOrder(ICredentials credentials, IOrder order)
+        {
+            if (order.Number == 1) throw new InvalidOperationException("refused");
+            base.PayOrder(credentials, order);
+        }
     }
 
     [Fact]
